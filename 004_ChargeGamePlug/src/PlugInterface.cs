@@ -1,6 +1,6 @@
 using System;
 using CommonDefine;
-using SampleProxy;
+using JrProxy;
 
 namespace ChargeGamePlug
 {
@@ -8,7 +8,7 @@ namespace ChargeGamePlug
 	{
 		public static ITLValidateCode g_validateCode = null;
 		public static ITLGameChargeMgr g_tlGameChargeMgr = null;
-		public static SamplePlugForm g_samplePlugForm = null;
+		public static JrPlugForm g_samplePlugForm = null;
 
 		/// <summary>
 		/// Must run before GetPlugSupportCardTypes, which calls through g_tlGameChargeMgr and would
@@ -88,7 +88,7 @@ namespace ChargeGamePlug
 			// The form is created once and reused for every game, so only the last paramInfo
 			// passed to SetDefaultValue is shown; the host gets the same window handle each time.
 			if( g_samplePlugForm==null )
-				g_samplePlugForm = new SamplePlugForm();
+				g_samplePlugForm = new JrPlugForm();
 
 			g_samplePlugForm.SetDefaultValue( paramInfo );
 
