@@ -91,14 +91,16 @@ public unsafe class BridgeTests
             PlugFolder.Call(PlugFolder.Sample, (g, s) => { fixed (char* game = "game") return Module1.SerialPlugParamInfo(g, game, s); }));
     }
 
-    [Fact]
-    public void JrRefusesAnEmptyAccountAndTakesAnother()
+    [Theory]
+    [InlineData(PlugFolder.Jr)]
+    [InlineData(PlugFolder.WY)]
+    public void RefusesAnEmptyAccountAndTakesAnother(string plugGuid)
     {
         PlugFolder.StringOut valid = (g, s) => { fixed (char* game = "game") return Module1.UserEnterParamValid(g, game, s); };
-        Program.Type(OpenWindow(PlugFolder.Jr, ""), "");
-        Assert.Equal(Tuple.Create(0, "帐号不能为空!"), PlugFolder.Call(PlugFolder.Jr, valid));
-        Program.Type(OpenWindow(PlugFolder.Jr, ""), "carol");
-        Assert.Equal(Tuple.Create(1, ""), PlugFolder.Call(PlugFolder.Jr, valid));
+        Program.Type(OpenWindow(plugGuid, ""), "");
+        Assert.Equal(Tuple.Create(0, "帐号不能为空!"), PlugFolder.Call(plugGuid, valid));
+        Program.Type(OpenWindow(plugGuid, ""), "carol");
+        Assert.Equal(Tuple.Create(1, ""), PlugFolder.Call(plugGuid, valid));
     }
 
     [Fact]

@@ -549,7 +549,7 @@ namespace ChargeGamePlug
         /// <returns>如果用户输入的信息有效返回空字符串，否则返回提示用户出错的信息字符串</returns>
         public static string UserEnterParamValid(string gameName)
         {
-            string acc = GetChargeGameName(SerialCurUserEnterInfo(gameName));
+            string acc = GetAccount(SerialCurUserEnterInfo(gameName));
 
             if (acc.Trim().Length <= 0)
             {
@@ -629,6 +629,25 @@ namespace ChargeGamePlug
             // For example, BuildResult(false, "x") gives "Fx". The first character is the outcome
             // and the rest is the message.
             return string.Format("{0}{1}", right ? "T" : "F", result);
+        }
+
+        /// <summary>
+        /// 从用户输入的信息字符串中取出帐号
+        /// </summary>
+        /// <param name="paramInfo">SerialCurUserEnterInfo得到的信息字符串</param>
+        /// <returns>帐号，信息无法解码时返回"信息传输错误"</returns>
+        private static string GetAccount(string paramInfo)
+        {
+            string fullEnterInfo = string.Empty;
+            try
+            {
+                fullEnterInfo = Encoding.Default.GetString(Convert.FromBase64String(paramInfo));
+            }
+            catch
+            {
+                return "信息传输错误";
+            }
+            return Regex.Match(fullEnterInfo, @"account=(?<account>.*)").Groups["account"].Value;
         }
     }
 }
