@@ -1,7 +1,6 @@
 // Stands in for the native host program: it loads the plug-in folder through CLRProxy's Module1,
 // lists the plug-ins, and runs the host's charge flow for one of them.
 using System;
-using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;

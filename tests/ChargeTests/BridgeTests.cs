@@ -9,6 +9,9 @@ using Xunit;
 /// </summary>
 public unsafe class BridgeTests
 {
+    private static readonly PlugFolder.StringOut Valid =
+        (g, s) => { fixed (char* game = "game") return Module1.UserEnterParamValid(g, game, s); };
+
     public BridgeTests()
     {
         PlugFolder.Load();
@@ -96,11 +99,10 @@ public unsafe class BridgeTests
     [InlineData(PlugFolder.WY)]
     public void RefusesAnEmptyAccountAndTakesAnother(string plugGuid)
     {
-        PlugFolder.StringOut valid = (g, s) => { fixed (char* game = "game") return Module1.UserEnterParamValid(g, game, s); };
         Program.Type(OpenWindow(plugGuid, ""), "");
-        Assert.Equal(Tuple.Create(0, "帐号不能为空!"), PlugFolder.Call(plugGuid, valid));
+        Assert.Equal(Tuple.Create(0, "帐号不能为空!"), PlugFolder.Call(plugGuid, Valid));
         Program.Type(OpenWindow(plugGuid, ""), "carol");
-        Assert.Equal(Tuple.Create(1, ""), PlugFolder.Call(plugGuid, valid));
+        Assert.Equal(Tuple.Create(1, ""), PlugFolder.Call(plugGuid, Valid));
     }
 
     [Fact]
@@ -124,7 +126,7 @@ public unsafe class BridgeTests
         const string unknown = "{00000000-0000-0000-0000-000000000000}";
         Tuple<int, string> nothing = Tuple.Create(0, (string)null);
         Assert.Equal(nothing, PlugFolder.Call(unknown, Module1.GetSupportCardTypes));
-        Assert.Equal(nothing, PlugFolder.Call(unknown, (g, s) => { fixed (char* game = "game") return Module1.UserEnterParamValid(g, game, s); }));
+        Assert.Equal(nothing, PlugFolder.Call(unknown, Valid));
         Assert.Equal(nothing, PlugFolder.Charge(unknown, "1", "2", "eve"));
         fixed (char* guid = unknown, game = "game", saved = "")
         {
