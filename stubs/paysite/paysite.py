@@ -34,9 +34,9 @@ lock = threading.Lock()
 def use_card(card_no, password):
     """Charges the card once: None when it did, else the errorID of the refusal."""
     with open(os.environ["PAYSITE_CARDS"], encoding="utf-8") as cards:
-        issued = dict(line.split(None, 1) for line in cards if len(line.split()) == 2)
+        issued = dict(fields for fields in map(str.split, cards) if len(fields) == 2)
     with lock:
-        if issued.get(card_no, "").strip() != password:
+        if issued.get(card_no) != password:
             return "-1"
         if card_no in used_cards:
             return "-2"
