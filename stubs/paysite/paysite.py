@@ -1,6 +1,6 @@
 #!/usr/bin/env python3
-"""Stands in for the two charge sites that the 001 and 003 plug-ins post to, which this machine
-can't reach. It serves as the http proxy that Mono's web requests take from http_proxy, and
+"""Stands in for the two charge sites that the Giant and NetEase plug-ins post to, which this
+machine can't reach. It serves as the http proxy that Mono's web requests take from http_proxy, and
 answers for each site by the request's host; https arrives as CONNECT and is answered with TLS
 under the certificate given.
 
@@ -78,7 +78,7 @@ class PaySite(BaseHTTPRequestHandler):
             self.answer("<html><body>no such page</body></html>", 404)
 
     def jr(self, method, body):
-        """001's charge page: a GET opens a session, a multipart POST within it charges."""
+        """The Giant charge page: a GET opens a session, a multipart POST within it charges."""
         if method == "GET":
             session = secrets.token_hex(16)
             with lock:
@@ -101,7 +101,7 @@ class PaySite(BaseHTTPRequestHandler):
                     % html.escape(message))
 
     def wy_charge(self, body):
-        """003's card form: the page names the account on success, else heads to the failure page."""
+        """The NetEase card form: the page names the account on success, else heads to the failure page."""
         form = {k: v[0] for k, v in parse_qs(body.decode("utf-8"), keep_blank_values=True).items()}
         refused = use_card(form.get("cardNo", ""), form.get("cardPass", ""))
         if refused:

@@ -3,7 +3,8 @@ using System.IO;
 using Xunit;
 
 /// <summary>
-/// Charges through the 001 and 003 plug-ins against the pay-site stand-in (run under with-paysite).
+/// Charges through the Giant and NetEase plug-ins against the pay-site stand-in (run under
+/// with-paysite).
 /// </summary>
 public class PaySiteTests
 {
