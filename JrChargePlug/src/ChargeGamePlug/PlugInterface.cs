@@ -14,7 +14,7 @@ namespace ChargeGamePlug{
 		public static ITLValidateCode g_validateCode = null;		//验证码接口
 		public static ITLGameChargeMgr g_tlGameChargeMgr = null;	//充值管理器
 
-		public static JrPlugForm g_WYChargeForm=null;
+		public static JrPlugForm g_jrPlugForm=null;
 		static string ChargeUrl="http://pay.ztgame.com:81/qfillcard.php";
 
 		public static void InitPlug(ITLValidateCode tlvc,ITLGameChargeMgr gcmgr){
@@ -59,14 +59,14 @@ namespace ChargeGamePlug{
 		}
 
 		public static IntPtr CreatePlugUI(string gameName,string paramInfo){
-			if(g_WYChargeForm==null)g_WYChargeForm=new JrPlugForm();
-			g_WYChargeForm.SetDefaultValue(paramInfo);
-			return g_WYChargeForm.Handle;
+			if(g_jrPlugForm==null)g_jrPlugForm=new JrPlugForm();
+			g_jrPlugForm.SetDefaultValue(paramInfo);
+			return g_jrPlugForm.Handle;
 		}
 
 		public static string SerialCurUserEnterInfo(string gameName){
-			if(g_WYChargeForm!=null){
-				return g_WYChargeForm.SerialUserEnterInfo();
+			if(g_jrPlugForm!=null){
+				return g_jrPlugForm.SerialUserEnterInfo();
 			}else{
 				return string.Empty;
 			}
