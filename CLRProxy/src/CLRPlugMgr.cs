@@ -103,8 +103,8 @@ partial class CLRPlugMgr
                 Object[] args = new object[2] { plugGameName, plugParamInfo };
                 // The plug-in's CreatePlugUI must return the window handle as an IntPtr; the cast
                 // fails for any other type.
-                IntPtr handel = (IntPtr)t.InvokeMember("CreatePlugUI", BindingFlags.InvokeMethod, null, null, args);
-                return (HWND__*)handel.ToPointer();
+                IntPtr handle = (IntPtr)t.InvokeMember("CreatePlugUI", BindingFlags.InvokeMethod, null, null, args);
+                return (HWND__*)handle.ToPointer();
             } 
         } 
         return null;
@@ -131,9 +131,9 @@ partial class CLRPlugMgr
         return PutString(InvokePlug(new string(guid), "SerialCurUserEnterInfo", new string(gameName)), paramInfo);
     }
 
-    public static unsafe int UserEnterParamValid(char* guid, char* gameName, char** vaildInfo)
+    public static unsafe int UserEnterParamValid(char* guid, char* gameName, char** validInfo)
     {
-        return PutResult(InvokePlug(new string(guid), "UserEnterParamValid", new string(gameName)), vaildInfo);
+        return PutResult(InvokePlug(new string(guid), "UserEnterParamValid", new string(gameName)), validInfo);
     }
 
     public static unsafe int ChargeGame(char* guid, char* cardId, char* cardPass, int cardType, char* userName, char* otherInfo, char* paramInfo, char** lastErrorInfo)

@@ -46,9 +46,9 @@ internal class Module1
         return CLRPlugMgr.SerialPlugParamInfo(guid, gameName, paramInfo);
     }
 
-    internal static unsafe int UserEnterParamValid(char* guid, char* gameName, char** vaildInfo)
+    internal static unsafe int UserEnterParamValid(char* guid, char* gameName, char** validInfo)
     {
-        return CLRPlugMgr.UserEnterParamValid(guid, gameName, vaildInfo);
+        return CLRPlugMgr.UserEnterParamValid(guid, gameName, validInfo);
     }
 
     internal static unsafe int ChargeGame(char* guid, char* cardId, char* cardPass, int cardType, char* userName, char* otherInfo, char* paramInfo, char** lastErrorInfo)

@@ -598,13 +598,13 @@ namespace ChargeGamePlug
             // client keeps a reference to this same HttpConfig, so the changes made below redirect
             // its next Processor call.
             HttpProcessor client = new HttpProcessor(http);
-            String h = client.Processor();
+            String chargePage = client.Processor();
             // Failure is recognised only by an immediate meta refresh to chargeFail.jsp with a
             // negative errorID. Any other page falls through to the T result, including the empty
             // string returned when the request throws.
-            if (Regex.IsMatch(h, "<head><META HTTP-EQUIV=REFRESH CONTENT=\"0;URL=http\\:\\/\\/pay\\.163\\.com\\/jsp\\/chargeFail\\.jsp\\?errorID\\=\\-\\d+\"></head>"))
+            if (Regex.IsMatch(chargePage, "<head><META HTTP-EQUIV=REFRESH CONTENT=\"0;URL=http\\:\\/\\/pay\\.163\\.com\\/jsp\\/chargeFail\\.jsp\\?errorID\\=\\-\\d+\"></head>"))
             {
-                string url = Regex.Match(h, "<head><META HTTP-EQUIV=REFRESH CONTENT=\"0;URL=(?<ErrorUrl>http\\:\\/\\/pay\\.163\\.com\\/jsp\\/chargeFail\\.jsp\\?errorID\\=\\-\\d+)\"></head>").Groups["ErrorUrl"].Value;
+                string url = Regex.Match(chargePage, "<head><META HTTP-EQUIV=REFRESH CONTENT=\"0;URL=(?<ErrorUrl>http\\:\\/\\/pay\\.163\\.com\\/jsp\\/chargeFail\\.jsp\\?errorID\\=\\-\\d+)\"></head>").Groups["ErrorUrl"].Value;
                 http.Referer = http.Url;
                 http.Url = url;
                 http.Method = "GET";
