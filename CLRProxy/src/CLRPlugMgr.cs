@@ -50,10 +50,8 @@ partial class CLRPlugMgr
 
     public static unsafe void LoadAssemblyByPath(String path)
     {
-        Object[] Args = null;
         CommonDefine.ITLValidateCode tlValidateCode = null;
         CommonDefine.ITLGameChargeMgr tlGameChargeMgr = null;
-        Object[] args = null;
         String plugGuid = null;
 
         try
@@ -66,12 +64,10 @@ partial class CLRPlugMgr
             {
                 tlValidateCode = new TLValidateCodeImpl(lpValidateCode);
                 tlGameChargeMgr = new TLGameChargeMgrImpl(lpGameChargeMgr);
-                Args = new object[2] { tlValidateCode, tlGameChargeMgr };
                 // InitPlug and GetPlugGUID are static members, hence the null target; InitPlug
                 // runs before the identifier is read.
-                t.InvokeMember("InitPlug", BindingFlags.InvokeMethod, null, null, Args);
-                args = new object[0];
-                plugGuid = (String)t.InvokeMember("GetPlugGUID", BindingFlags.InvokeMethod, null, null, args);
+                t.InvokeMember("InitPlug", BindingFlags.InvokeMethod, null, null, new object[2] { tlValidateCode, tlGameChargeMgr });
+                plugGuid = (String)t.InvokeMember("GetPlugGUID", BindingFlags.InvokeMethod, null, null, new object[0]);
                 // Add throws on a duplicate identifier, leaving that plug-in initialised but
                 // unregistered.
                 plugAssemblys.Add(plugGuid, asm);

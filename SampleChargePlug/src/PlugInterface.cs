@@ -68,9 +68,7 @@ namespace ChargeGamePlug
 		//比如："画语江湖\r\n征服无限\r\n超级舞者"
 		public static String  GetPlugSupportGames()
 		{
-			String strValue = "动作类\\新飞飞\r\n大话西游系列\r\n百变金刚\r\n梦幻西游";
-
-			return strValue;
+			return "动作类\\新飞飞\r\n大话西游系列\r\n百变金刚\r\n梦幻西游";
 		}
 
 		//根据游戏名创建指定游戏的充值界面, 插件需要创建一个完全的WIN32窗口, 并返回窗口句柄

@@ -54,8 +54,7 @@ namespace ChargeGamePlug{
 		}
 
 		public static string GetPlugSupportGames(){
-			string str="巨人游戏\\巨人通行证";
-			return str;
+			return "巨人游戏\\巨人通行证";
 		}
 
 		public static IntPtr CreatePlugUI(string gameName,string paramInfo){

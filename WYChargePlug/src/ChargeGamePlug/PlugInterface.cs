@@ -474,16 +474,13 @@ namespace ChargeGamePlug
             {
                 lID = g_tlGameChargeMgr.AddCardType("网易一卡通");
             }
-            string strSupportCards = lID.ToString();
-            return strSupportCards;
+            return lID.ToString();
         }
 
         public static string GetPlugSupportGames()
         {
-            string strSupportGames = "";
             // The list holds one entry per line, separated by CRLF.
-            strSupportGames = "动作类\\百变金刚\r\n新飞飞\r\n天下贰\r\n大话西游系列\r\n梦幻西游\r\n大话外传";
-            return strSupportGames;
+            return "动作类\\百变金刚\r\n新飞飞\r\n天下贰\r\n大话西游系列\r\n梦幻西游\r\n大话外传";
         }
 
         /// <summary>
