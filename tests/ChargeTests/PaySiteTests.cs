@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using Xunit;
 
 /// <summary>
@@ -35,5 +36,22 @@ public class PaySiteTests
         Assert.Equal(Tuple.Create(0, "卡号或密码错误"), PlugFolder.Charge(PlugFolder.WY, card, "wrong", "bob"));
         Assert.Equal(Tuple.Create(1, "未经测试的成功"), PlugFolder.Charge(PlugFolder.WY, card, "secret", "bob"));
         Assert.Equal(Tuple.Create(0, "该卡已被使用"), PlugFolder.Charge(PlugFolder.WY, card, "secret", "bob"));
+    }
+
+    [Theory]
+    [InlineData(PlugFolder.Jr)]
+    [InlineData(PlugFolder.WY)]
+    public void AChargeThatReachesNoSiteFails(string plugGuid)
+    {
+        IWebProxy payProxy = WebRequest.DefaultWebProxy;
+        WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+        try
+        {
+            Assert.Equal(0, PlugFolder.Charge(plugGuid, IssueCard("secret"), "secret", "alice").Item1);
+        }
+        finally
+        {
+            WebRequest.DefaultWebProxy = payProxy;
+        }
     }
 }

@@ -128,6 +128,9 @@ namespace ChargeGamePlug{
 			}catch(WebException webEx){
 				response=(HttpWebResponse)webEx.Response;
 				_ErrorCode=webEx.Message;
+				if(response==null){
+					return string.Empty;
+				}
 			}
 			try{
 

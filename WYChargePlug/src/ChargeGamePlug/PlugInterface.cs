@@ -596,9 +596,11 @@ namespace ChargeGamePlug
             // its next Processor call.
             HttpProcessor client = new HttpProcessor(http);
             String chargePage = client.Processor();
-            // Failure is recognised only by an immediate meta refresh to chargeFail.jsp with a
-            // negative errorID. Any other page falls through to the T result, including the empty
-            // string returned when the request throws.
+            // A request that throws is a failure with its error. Otherwise failure is recognised
+            // only by an immediate meta refresh to chargeFail.jsp with a negative errorID, and any
+            // other page falls through to the T result.
+            if (!client.Success)
+                return BuildResult(false, client.ErrorCode);
             if (Regex.IsMatch(chargePage, "<head><META HTTP-EQUIV=REFRESH CONTENT=\"0;URL=http\\:\\/\\/pay\\.163\\.com\\/jsp\\/chargeFail\\.jsp\\?errorID\\=\\-\\d+\"></head>"))
             {
                 string url = Regex.Match(chargePage, "<head><META HTTP-EQUIV=REFRESH CONTENT=\"0;URL=(?<ErrorUrl>http\\:\\/\\/pay\\.163\\.com\\/jsp\\/chargeFail\\.jsp\\?errorID\\=\\-\\d+)\"></head>").Groups["ErrorUrl"].Value;
