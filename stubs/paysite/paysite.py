@@ -94,7 +94,7 @@ class PaySite(BaseHTTPRequestHandler):
                   for part in form.iter_parts()}
         refused = use_card(fields.get("cardcode", ""), fields.get("cardpassword", ""))
         account = fields.get("account", "")
-        self.jr_page(REASONS[refused] if refused else "帐号%s充值成功" % account)
+        self.jr_page(REASONS[refused] if refused else "成功充值到帐号%s" % account)
 
     def jr_page(self, message):
         self.answer('<html><body><span class="fontRed" style="font-size:14px">%s</span></body></html>'

@@ -26,7 +26,7 @@ public class PaySiteTests
     {
         string card = IssueCard("secret");
         Assert.Equal(Tuple.Create(0, "卡号或密码错误"), PlugFolder.Charge(PlugFolder.Jr, card, "wrong", "alice"));
-        Assert.Equal(Tuple.Create(1, "帐号alice充值成功"), PlugFolder.Charge(PlugFolder.Jr, card, "secret", "alice"));
+        Assert.Equal(Tuple.Create(1, "成功充值到帐号alice"), PlugFolder.Charge(PlugFolder.Jr, card, "secret", "alice"));
     }
 
     [Fact]

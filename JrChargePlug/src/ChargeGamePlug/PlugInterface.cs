@@ -155,7 +155,7 @@ namespace ChargeGamePlug{
 
 			string match=Regex.Match(result,"<span class=\"fontRed\" style=\"font-size:14px\">(?<msg>(?!<\\/span>).*)<\\/span>",RegexOptions.IgnoreCase).Groups["msg"].Value;
 
-			return BuildResult((match.IndexOf("成功")>0) ,match.Length>0?match:"未知错误");
+			return BuildResult((match.IndexOf("成功")>=0) ,match.Length>0?match:"未知错误");
 		}
 
 		private static string BuildResult(bool right,string result){
