@@ -146,7 +146,7 @@ namespace ChargeGamePlug{
 				}
 			}
 
-			_StatusCode=response.StatusCode.ToString();
+			_StatusCode=((int)response.StatusCode).ToString();
 
 			if(_StatusCode=="302"){
 				str=response.Headers["location"];
@@ -179,7 +179,7 @@ namespace ChargeGamePlug{
 
 			}
 
-			_StatusCode=response.StatusCode.ToString();
+			_StatusCode=((int)response.StatusCode).ToString();
 			if(response.Cookies.Count>0){
 				_Config.CookieGet=response.Cookies;
 			}

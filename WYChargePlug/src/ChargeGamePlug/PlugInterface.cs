@@ -380,7 +380,7 @@ namespace ChargeGamePlug
                     sr.Close();
                 }
             }
-            _StatusCode = res.StatusCode.ToString();
+            _StatusCode = ((int)res.StatusCode).ToString();
             if (_StatusCode == "302")
             {
                 html = res.Headers["location"];
