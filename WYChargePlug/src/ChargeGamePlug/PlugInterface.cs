@@ -199,9 +199,8 @@ namespace ChargeGamePlug
         /// </summary>
         public string PostDataString
         {
-            // Builds the body from PostData in list order. Keys and values are inserted as given,
-            // with no URL encoding, so an & or = inside a value changes how the server splits the
-            // fields. For example, entries a=1 and b=2 give "a=1&b=2".
+            // Builds the body from PostData in list order. Keys are inserted as given and values
+            // URL-encoded in Encoding. For example, entries a=1 and b=2 give "a=1&b=2".
             get
             {
                 if (_PostData.Count <= 0)
@@ -212,9 +211,9 @@ namespace ChargeGamePlug
                     for (int i = 0; i < _PostData.Count; i++)
                     {
                         if (i == 0)
-                            sb.AppendFormat("{0}={1}", _PostData[i].Key, _PostData[i].Value);
+                            sb.AppendFormat("{0}={1}", _PostData[i].Key, System.Web.HttpUtility.UrlEncode(_PostData[i].Value, Encoding));
                         else
-                            sb.AppendFormat("&{0}={1}", _PostData[i].Key, _PostData[i].Value);
+                            sb.AppendFormat("&{0}={1}", _PostData[i].Key, System.Web.HttpUtility.UrlEncode(_PostData[i].Value, Encoding));
                     }
                 }
                 else
